@@ -1,5 +1,4 @@
-// Does the engine's part: makes the controller and the widgets its scene holds, sends Start,
-// prints what is shown, and sends the click named by the argument (Top, Mid or Bot).
+// Does the engine's part: makes the controller and its scene's widgets, sends Start and a click.
 using System;
 using UnityEngine;
 

@@ -1,9 +1,7 @@
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
-/// <summary>
-/// The game's settings, kept in player prefs under the names of their properties.
-/// </summary>
+// The game's settings, each kept in player prefs under its property's name.
 public class SingletonPlayerPref
 {
     static SingletonPlayerPref instance;
