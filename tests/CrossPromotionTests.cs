@@ -8,7 +8,7 @@ using Xunit;
 // Prefs, the data folder and the console are shared.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class CrossPromotionTests : IDisposable
+public class CrossPromotionTests
 {
     readonly string folder = Directory.CreateTempSubdirectory().FullName;
     readonly SingletonPlayerPref prefs = SingletonPlayerPref.Instance;
@@ -24,12 +24,10 @@ public class CrossPromotionTests : IDisposable
         controller.iconCrossPromotionBot = new GameObject("Bot").AddComponent<UITexture>();
     }
 
-    public void Dispose() => Directory.Delete(folder, true);
-
     static object Row(string name, int order, string show, string icon) =>
         new { title = name, url = name + ".link", order, show, time = order, icon = new { __type = "File", url = icon } };
 
-    // Icons n.png are n pixels wide; the rows are out of order, one of them hidden.
+    // n.png is n pixels wide.
     void WriteRows(string midIcon)
     {
         foreach (var size in new[] { 1, 2, 3 })
@@ -53,10 +51,9 @@ public class CrossPromotionTests : IDisposable
         Assert.True(controller.crossPromotion.enabled);
         Assert.Equal(new[] { 1, 2, 3 }, ShownWidths());
         Assert.Equal(new[] { 1, 2, 3 }, Enumerable.Range(0, 3).Select(index => controller.ReadTextureFromDisk(index).width));
-        Assert.Equal(new[] { "top.link", "mid.link", "bot.link" },
-            new[] { prefs.UrlIconTopCrossPromotion, prefs.UrlIconMidCrossPromotion, prefs.UrlIconBotCrossPromotion });
-        Assert.Equal(new[] { "top", "mid", "bot" },
-            new[] { prefs.NameIconTopCrossPromotion, prefs.NameIconMidCrossPromotion, prefs.NameIconBotCrossPromotion });
+        Assert.Equal(new[] { "top.link", "mid.link", "bot.link", "top", "mid", "bot" }, new[] {
+            prefs.UrlIconTopCrossPromotion, prefs.UrlIconMidCrossPromotion, prefs.UrlIconBotCrossPromotion,
+            prefs.NameIconTopCrossPromotion, prefs.NameIconMidCrossPromotion, prefs.NameIconBotCrossPromotion });
         Assert.Equal(10f, prefs.CheckTimeCrossPromotion);
         Assert.InRange(prefs.TimeCrossPromotion, before, DateTime.UtcNow.Ticks);
     }
@@ -93,7 +90,6 @@ public class CrossPromotionTests : IDisposable
         var console = new StringWriter();
         Console.SetOut(console);
         controller.gameObject.SendMessage("OnClickCrossPromotionMid");
-        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
 
         Assert.Contains("viewStoreProduct: mid.link", console.ToString());
     }
