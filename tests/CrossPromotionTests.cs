@@ -8,7 +8,7 @@ using Xunit;
 // Prefs, the data folder and the console are shared.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class CrossPromotionTests
+public class CrossPromotionTests : IDisposable
 {
     readonly string folder = Directory.CreateTempSubdirectory().FullName;
     readonly SingletonPlayerPref prefs = SingletonPlayerPref.Instance;
@@ -35,6 +35,8 @@ public class CrossPromotionTests
         File.WriteAllText(Path.Combine(folder, "CrossAndroid.json"), JsonSerializer.Serialize(new[] {
             Row("bot", 10, "yes", "3.png"), Row("hidden", 0, "no", "1.png"), Row("top", 1, "yes", "1.png"), Row("mid", 2, "yes", midIcon) }));
     }
+
+    public void Dispose() => Directory.Delete(folder, true);
 
     void Start() => controller.gameObject.SendMessage("Start");
 
