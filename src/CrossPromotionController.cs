@@ -61,6 +61,9 @@ public class CrossPromotionController : MonoBehaviour
                 yield return null;
             }
 
+            if (task.IsFaulted || task.IsCanceled)
+                yield break;
+
             var results = task.Result;
 
             foreach (var item in results)
@@ -76,9 +79,10 @@ public class CrossPromotionController : MonoBehaviour
 
                 yield return webResource;
 
-                if (webResource.texture != null)
+                Texture2D icon = new Texture2D(192, 192, TextureFormat.RGB24, false);
+                if (icon.LoadImage(webResource.bytes))
                 {
-                    iconsCrossPromotion.Add(webResource.texture);
+                    iconsCrossPromotion.Add(icon);
                 }
             }
 

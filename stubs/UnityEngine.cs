@@ -77,16 +77,14 @@ public class Texture2D : Texture
 public class WWW
 {
     static readonly HttpClient client = new HttpClient();
-    public Texture2D texture;
-    // Downloads at once; texture is null when that fails or gives no image.
+    public byte[] bytes = new byte[0];
+    // Downloads at once; bytes stay empty when that fails.
     public WWW(string url)
     {
         try
         {
             var uri = new Uri(url);
-            var bytes = uri.IsFile ? File.ReadAllBytes(uri.LocalPath) : client.GetByteArrayAsync(uri).Result;
-            var image = new Texture2D(2, 2, TextureFormat.RGB24, false);
-            if (image.LoadImage(bytes)) texture = image;
+            bytes = uri.IsFile ? File.ReadAllBytes(uri.LocalPath) : client.GetByteArrayAsync(uri).Result;
         }
         catch (Exception) { }
     }

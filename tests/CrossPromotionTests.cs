@@ -60,10 +60,10 @@ public class CrossPromotionTests : IDisposable
         Assert.InRange(prefs.TimeCrossPromotion, before, DateTime.UtcNow.Ticks);
     }
 
-    [Fact]
-    public void FewerThanThreeIconsShowSaveAndStampNothing()
+    [Theory, InlineData("missing.png"), InlineData("CrossAndroid.json")]
+    public void FewerThanThreeIconsShowSaveAndStampNothing(string midIcon)
     {
-        WriteRows("missing.png");
+        WriteRows(midIcon);
         Start();
 
         Assert.False(controller.crossPromotion.enabled);
