@@ -124,9 +124,9 @@ public class CrossPromotionController : MonoBehaviour
     }
     public void HideCrossPromotion()
     {
-        iconCrossPromotionTop.GetComponent<UITexture>().mainTexture = null;
-        iconCrossPromotionMid.GetComponent<UITexture>().mainTexture = null;
-        iconCrossPromotionBot.GetComponent<UITexture>().mainTexture = null;
+        iconCrossPromotionTop.mainTexture = null;
+        iconCrossPromotionMid.mainTexture = null;
+        iconCrossPromotionBot.mainTexture = null;
 
         crossPromotion.enabled = false;
     }

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Threading;
@@ -33,7 +32,6 @@ public class GameObject
 public class Component
 {
     public GameObject gameObject { get; internal set; }
-    public T GetComponent<T>() where T : Component => gameObject.components.OfType<T>().FirstOrDefault();
 }
 
 public class Behaviour : Component { public bool enabled = true; }
