@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 /// <summary>
 /// Shows three promoted apps. Icons are cached as PNG files and the store links and names in player
@@ -18,14 +19,14 @@ public class CrossPromotionController : MonoBehaviour
     public UITexture iconCrossPromotionMid;
     public UITexture iconCrossPromotionBot;
 
-    public System.Collections.Generic.List<Texture2D> dummyIconsCrossPromotion = new System.Collections.Generic.List<Texture2D>();
-    public System.Collections.Generic.List<string> dummyUrlsCrossPromotion = new System.Collections.Generic.List<string>();
-    public System.Collections.Generic.List<string> dummyNamesCrossPromotion = new System.Collections.Generic.List<string>();
+    public List<Texture2D> dummyIconsCrossPromotion = new List<Texture2D>();
+    public List<string> dummyUrlsCrossPromotion = new List<string>();
+    public List<string> dummyNamesCrossPromotion = new List<string>();
 
     
-    System.Collections.Generic.List<Texture2D> iconsCrossPromotion = new System.Collections.Generic.List<Texture2D>();
-    System.Collections.Generic.List<string> urlsCrossPromotion = new System.Collections.Generic.List<string>();
-    System.Collections.Generic.List<string> namesCrossPromotion = new System.Collections.Generic.List<string>();
+    List<Texture2D> iconsCrossPromotion = new List<Texture2D>();
+    List<string> urlsCrossPromotion = new List<string>();
+    List<string> namesCrossPromotion = new List<string>();
 
 
     void Start ()
@@ -108,7 +109,7 @@ public class CrossPromotionController : MonoBehaviour
                 SingletonPlayerPref.Instance.NameIconBotCrossPromotion = namesCrossPromotion[2];
 
                 // The timestamp is written last, after the files and prefs are saved.
-                SingletonPlayerPref.Instance.TimeCrossPromotion = (System.DateTime.UtcNow).Ticks;
+                SingletonPlayerPref.Instance.TimeCrossPromotion = DateTime.UtcNow.Ticks;
             }
         }
 
@@ -199,7 +200,7 @@ public class CrossPromotionController : MonoBehaviour
     public bool ValidTimeCrossPromotion(long time)
     {
         // With a limit of 24, a stamp taken 25 hours ago gives 25 > 24, which is true.
-        System.TimeSpan span = new System.TimeSpan((System.DateTime.UtcNow).Ticks - time);
+        TimeSpan span = new TimeSpan(DateTime.UtcNow.Ticks - time);
 
         return span.TotalHours > SingletonPlayerPref.Instance.CheckTimeCrossPromotion;
     }
