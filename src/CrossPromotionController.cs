@@ -65,9 +65,7 @@ public class CrossPromotionController : MonoBehaviour
             if (task.IsFaulted || task.IsCanceled)
                 yield break;
 
-            var results = task.Result;
-
-            foreach (var item in results)
+            foreach (var item in task.Result)
             {
                 urlsCrossPromotion.Add(item.Get<string>("url"));
                 namesCrossPromotion.Add(item.Get<string>("title"));
